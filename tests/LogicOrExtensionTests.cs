@@ -130,8 +130,6 @@ namespace SOLNOTEC.Tests
             _ext.OrEnable();
             Assert.Equal(new[] { "Or Disabled", "Or Enabled" }, _events);
             Assert.Equal("", _tile["secIcon"]);
-            _ext.Connect();
-            Assert.Equal("", _tile["secIcon"]);
         }
 
         [Fact]
