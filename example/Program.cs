@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Crestron.RAD.Common.Attributes.Programming;
+using Crestron.RAD.DeviceTypes.ExtensionDevice;
 using SOLNOTEC.Extensions;
 
 namespace SOLNOTEC.Example
@@ -17,15 +18,15 @@ namespace SOLNOTEC.Example
             HashSet<string> given = new HashSet<string>();
             bool connected = false;
 
-            foreach (var a in ext.UserAttributes) Console.WriteLine("attribute {0} \"{1}\" default \"{2}\"", a.Id, a.Label, a.DefaultValue);
+            foreach (UserAttribute a in ext.UserAttributes) Console.WriteLine("attribute {0} \"{1}\" default \"{2}\"", a.Id, a.Label, a.DefaultValue);
             foreach (EventInfo e in typeof(LogicOrExtension).GetEvents())
             {
-                var pe = e.GetCustomAttribute<ProgrammableEventAttribute>();
+                ProgrammableEventAttribute pe = e.GetCustomAttribute<ProgrammableEventAttribute>();
                 if (pe != null) e.AddEventHandler(ext, (Action)(() => Console.WriteLine("event " + pe.Name)));
             }
             ext.PropertyValuesChanged += values =>
             {
-                foreach (var v in values) Console.WriteLine("{0} = {1}", v.Key, v.Value);
+                foreach (KeyValuePair<string, object> v in values) Console.WriteLine("{0} = {1}", v.Key, v.Value);
             };
 
             string line;
@@ -47,7 +48,7 @@ namespace SOLNOTEC.Example
                         case "connect":
                             if (!connected)
                             {
-                                foreach (var a in ext.UserAttributes.Where(a => !given.Contains(a.Id))) ext.SetUserAttribute(a.Id, a.DefaultValue);
+                                foreach (UserAttribute a in ext.UserAttributes.Where(x => !given.Contains(x.Id))) ext.SetUserAttribute(a.Id, a.DefaultValue);
                                 connected = true;
                             }
                             ext.Connect();
@@ -67,7 +68,7 @@ namespace SOLNOTEC.Example
                         case "values" when operation(arg) != null:
                             foreach (ParameterInfo p in operation(arg).GetParameters())
                             {
-                                var dv = p.GetCustomAttribute<DynamicAvailableValuesAttribute>();
+                                DynamicAvailableValuesAttribute dv = p.GetCustomAttribute<DynamicAvailableValuesAttribute>();
                                 if (dv == null) continue;
                                 MethodInfo names = typeof(LogicOrExtension).GetMethod(dv.MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                                 Console.WriteLine("values " + string.Join(", ", (IEnumerable<string>)names.Invoke(ext, null)));

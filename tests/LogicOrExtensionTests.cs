@@ -18,7 +18,7 @@ namespace SOLNOTEC.Tests
 
         public LogicOrExtensionTests()
         {
-            _ext.PropertyValuesChanged += values => { foreach (var v in values) _tile[v.Key] = v.Value; };
+            _ext.PropertyValuesChanged += values => { foreach (KeyValuePair<string, object> v in values) _tile[v.Key] = v.Value; };
             _ext.OrEnabled += () => _events.Add("Or Enabled");
             _ext.OrDisabled += () => _events.Add("Or Disabled");
             _ext.OrActive += () => _events.Add("Or Active");
@@ -57,7 +57,7 @@ namespace SOLNOTEC.Tests
             File.WriteAllLines(path, new[] { "signal1=Kitchen", "signal3 = Hall", "signal4=Ignored" });
             try
             {
-                var defaults = new LogicOrExtension().UserAttributes.ToDictionary(a => a.Id, a => a.DefaultValue);
+                Dictionary<string, string> defaults = new LogicOrExtension().UserAttributes.ToDictionary(a => a.Id, a => a.DefaultValue);
                 Assert.Equal(new[] { "Kitchen", "", "Hall", "" }, new[] { "signal01", "signal02", "signal03", "signal04" }.Select(k => defaults[k]));
             }
             finally
@@ -105,8 +105,8 @@ namespace SOLNOTEC.Tests
             Assert.Equal(new[] { "Or Active", "Or Inactive" }, _events);
             Assert.Equal(false, _tile["I02"]);
 
-            var values = typeof(LogicOrExtension).GetMethod("Active").GetParameters()[0].GetCustomAttribute<DynamicAvailableValuesAttribute>();
-            var names = typeof(LogicOrExtension).GetMethod(values.MethodName, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_ext, null);
+            DynamicAvailableValuesAttribute values = typeof(LogicOrExtension).GetMethod("Active").GetParameters()[0].GetCustomAttribute<DynamicAvailableValuesAttribute>();
+            object names = typeof(LogicOrExtension).GetMethod(values.MethodName, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_ext, null);
             Assert.Equal(new[] { "Kitchen", "Garage" }, (IEnumerable<string>)names);
         }
 
