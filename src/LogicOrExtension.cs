@@ -141,8 +141,8 @@ namespace SOLNOTEC.Extensions
             _isEnabled = false;
             ((PropertyValue<string>)_properties["secIcon"]).Value = "icRemoteButtonYellow";
             ((PropertyValue<string>)_properties["mainStatus"]).Value = "DISABLED";
-            // All visibility flags are hidden while disabled. A later onUpdate sets them back from
-            // each signal's Active.
+            // All visibility flags are hidden while disabled. onUpdate sets them back from each
+            // signal's Active once enabled again.
             for (int i = 1; i < 11; i++) ((PropertyValue<bool>)_properties[String.Format("V{0:00}", i)]).Value = false;
             Commit();
 
@@ -289,15 +289,19 @@ namespace SOLNOTEC.Extensions
                 // when isLicensed is false.
                 _license.Link(_licenseKey);
 
-                // The saved setting defaults to true, so a new instance starts enabled.
-                _isEnabled = this.getSetting<bool>("isEnabled", true);
-                if (_isEnabled)
+                // The saved setting defaults to true, so a new instance starts enabled. The
+                // opposite state is set first so that OrEnable or OrDisable makes the transition
+                // and raises its event, and the saved state is set again after the call.
+                bool enabled = this.getSetting<bool>("isEnabled", true);
+                _isEnabled = !enabled;
+                if (enabled)
                 {
                     OrEnable();
                 } else
                 {
                     OrDisable();
                 }
+                _isEnabled = enabled;
 
                 // This refreshes the tile from the loaded _isEnabled and _lastActivation whichever
                 // branch ran above.
@@ -327,11 +331,11 @@ namespace SOLNOTEC.Extensions
             {
                 ((PropertyValue<bool>)_properties[String.Format("I{0:00}", s.Index)]).Value = s.State;
                 ((PropertyValue<string>)_properties[String.Format("B{0:00}", s.Index)]).Value = s.Name;
-                ((PropertyValue<bool>)_properties[String.Format("V{0:00}", s.Index)]).Value = s.Active;
+                ((PropertyValue<bool>)_properties[String.Format("V{0:00}", s.Index)]).Value = s.Active && _isEnabled;
             }
 
             ((PropertyValue<string>)_properties["secIcon"]).Value = _isEnabled ? "" : "icRemoteButtonYellow";
-            ((PropertyValue<string>)_properties["mainStatus"]).Value = _lastActivation ? "^Active" : "^Inactive";
+            ((PropertyValue<string>)_properties["mainStatus"]).Value = !_isEnabled ? "DISABLED" : _lastActivation ? "^Active" : "^Inactive";
 
             Commit();
         }

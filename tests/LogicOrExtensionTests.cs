@@ -122,13 +122,18 @@ namespace SOLNOTEC.Tests
             _ext.SetPropertyValue("I01", true);
             Assert.Single(_events);
 
+            // Connect restores the saved state through OrDisable, and OrEnable, in full.
             _ext.Connect();
+            Assert.Equal(new[] { "Or Disabled", "Or Disabled" }, _events);
+            Assert.Equal("DISABLED", _tile["mainStatus"]);
             Assert.Equal("icRemoteButtonYellow", _tile["secIcon"]);
+            Assert.Equal(false, _tile["V01"]);
             _ext.Active("Kitchen");
-            Assert.Single(_events);
+            Assert.Equal(2, _events.Count);
 
             _ext.OrEnable();
-            Assert.Equal(new[] { "Or Disabled", "Or Enabled" }, _events);
+            _ext.Connect();
+            Assert.Equal(new[] { "Or Disabled", "Or Disabled", "Or Enabled", "Or Enabled" }, _events);
             Assert.Equal("", _tile["secIcon"]);
         }
 
