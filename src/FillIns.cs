@@ -9,9 +9,9 @@ namespace SOLNOTEC.Extensions
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
 
-        public FillIns(string ei)
+        public FillIns(string extensionId)
         {
-            string path = Path.Combine(Path.GetDirectoryName(typeof(FillIns).Assembly.Location), ei + ".fillins");
+            string path = Path.Combine(Path.GetDirectoryName(typeof(FillIns).Assembly.Location), extensionId + ".fillins");
             if (!File.Exists(path)) return;
             foreach (string line in File.ReadAllLines(path))
             {

@@ -11,15 +11,15 @@ namespace SOLNOTEC.Extensions
 {
     public class LogicOrExtension : SOLNOTECExtensionCloud
     {
-        private const string en = "LogicOr";
+        private const string extensionName = "LogicOr";
 
-        private const string ei = "lor";
+        private const string extensionId = "lor";
         private const bool et = false;
 
         private bool _firstTime { get; set; } = true;
         private List<signal> _signals { get; set; } = new List<signal>();
 
-        public LogicOrExtension() : base(ei, en, et)
+        public LogicOrExtension() : base(extensionId, extensionName, et)
         {
             try
             {
@@ -29,7 +29,7 @@ namespace SOLNOTEC.Extensions
             }
             catch (Exception e)
             {
-                onException($"{en} Constructor", e);
+                onException($"{extensionName} Constructor", e);
             }
         }
 
@@ -117,7 +117,7 @@ namespace SOLNOTEC.Extensions
         [ProgrammableOperation("Or Enable")]
         public void OrEnable()
         {
-            onConsole(String.Format("{0} Enable E:{1} L:{2}", _en, _isEnabled, _license.isLicensed));
+            onConsole(String.Format("{0} Enable E:{1} L:{2}", _extensionName, _isEnabled, _license.isLicensed));
             // This is a no-op when unlicensed or already enabled, so OrEnabled and the saved
             // setting change only on a real transition.
             if (!_license.isLicensed || _isEnabled) return;
@@ -135,7 +135,7 @@ namespace SOLNOTEC.Extensions
         [ProgrammableOperation("Or Disable")]
         public void OrDisable()
         {
-            onConsole(String.Format("{0} Disable E:{1} L:{2}", _en, _isEnabled, _license.isLicensed));
+            onConsole(String.Format("{0} Disable E:{1} L:{2}", _extensionName, _isEnabled, _license.isLicensed));
             if (!_license.isLicensed || !_isEnabled) return;
 
             _isEnabled = false;
@@ -193,7 +193,7 @@ namespace SOLNOTEC.Extensions
         private string _iconInactive { get; set; }
         private void adjustOr(int signal, bool state)
         {
-            onConsole(String.Format("{0} Signal {1} S:{2} E:{3} L:{4}", _en, signal, state, _isEnabled, _license.isLicensed));
+            onConsole(String.Format("{0} Signal {1} S:{2} E:{3} L:{4}", _extensionName, signal, state, _isEnabled, _license.isLicensed));
             // While unlicensed or disabled, the incoming state is dropped rather than stored. A
             // signal that changes during that time keeps its previous State.
             if (!_license.isLicensed || !_isEnabled) return;
@@ -213,11 +213,11 @@ namespace SOLNOTEC.Extensions
             {
                 if(or)
                 {
-                    onConsole(_en +" Activate");
+                    onConsole(_extensionName +" Activate");
                     OrActive?.Invoke();
                 } else
                 {
-                    onConsole(_en + " Inactive");
+                    onConsole(_extensionName + " Inactive");
                     OrInactive?.Invoke();
                 }
                 // The events above fire before _lastActivation is updated. onUpdate must run after
@@ -277,7 +277,7 @@ namespace SOLNOTEC.Extensions
 
         public override void Connect()
         {
-            onConsole($"{_en} Connect");
+            onConsole($"{_extensionName} Connect");
             try
             {
                 Connected = true;
@@ -310,7 +310,7 @@ namespace SOLNOTEC.Extensions
             }
             catch (Exception e)
             {
-                onException(_en + " Connect", e);
+                onException(_extensionName + " Connect", e);
             }
         }
 
@@ -321,7 +321,7 @@ namespace SOLNOTEC.Extensions
 
         protected override void onUpdate()
         {
-            onConsole(String.Format("{0} onUpdate {1}:{2}", _en, _initializing, _hasError));
+            onConsole(String.Format("{0} onUpdate {1}:{2}", _extensionName, _initializing, _hasError));
             // Nothing is written while in error or still initializing.
             if (_hasError || _initializing) return;
 

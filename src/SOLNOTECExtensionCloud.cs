@@ -10,8 +10,8 @@ namespace SOLNOTEC.Extensions
     {
         private const string licenseKeyId = "licenseKey";
 
-        protected string _ei;
-        protected string _en;
+        protected string _extensionId;
+        protected string _extensionName;
         protected bool _et;
 
         protected Dictionary<string, object> _properties = new Dictionary<string, object>();
@@ -26,13 +26,13 @@ namespace SOLNOTEC.Extensions
         protected bool _onClick;
         protected bool _onlyTile;
 
-        protected SOLNOTECExtensionCloud(string ei, string en, bool et)
+        protected SOLNOTECExtensionCloud(string extensionId, string extensionName, bool et)
         {
-            _ei = ei;
-            _en = en;
+            _extensionId = extensionId;
+            _extensionName = extensionName;
             _et = et;
-            _license = new License(ei);
-            _fillIns = new FillIns(ei);
+            _license = new License(extensionId);
+            _fillIns = new FillIns(extensionId);
         }
 
         protected void onConsole(string message)
