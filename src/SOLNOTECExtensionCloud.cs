@@ -10,9 +10,7 @@ namespace SOLNOTEC.Extensions
     {
         private const string licenseKeyId = "licenseKey";
 
-        protected string _extensionId;
         protected string _extensionName;
-        protected bool _et;
 
         protected Dictionary<string, object> _properties = new Dictionary<string, object>();
         protected License _license;
@@ -28,9 +26,7 @@ namespace SOLNOTEC.Extensions
 
         protected SOLNOTECExtensionCloud(string extensionId, string extensionName, bool et)
         {
-            _extensionId = extensionId;
             _extensionName = extensionName;
-            _et = et;
             _license = new License(extensionId);
             _fillIns = new FillIns(extensionId);
         }
